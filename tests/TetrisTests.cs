@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using TetrisGUI;
 using Xunit;
 
@@ -10,6 +11,7 @@ public class TetrisTests
 	class Wnd : TetrisMainWnd
 	{
 		public TetrisMgrIf Mgr { get { return this.tetrisMgr; } }
+		public ImageList Tiles { get { return this.blockImageList; } }
 	}
 
 	class BoardMgr : TetrisMgrIf
@@ -34,14 +36,15 @@ public class TetrisTests
 	{
 		using(var wnd = new Wnd())
 		using(var shot = new Bitmap(360, 720))
-		using(var blocks = new Bitmap(typeof(TetrisMainWnd).Assembly.GetManifestResourceStream("TetrisGUI.Properties.BLOCKS.png")))
 		{
 			Assert.Equal(new Size(360, 720), wnd.ClientSize);
 			Assert.Equal(4, Cells(wnd.Mgr).Count(c => c < 20));
 			wnd.DrawToBitmap(shot, new Rectangle(0, 0, 360, 720));
 			for(int c=0; c<200; ++c) {
 				int state = (int)wnd.Mgr.GetBlockState((uint)(c % 10), (uint)(c / 10));
-				Assert.Equal(blocks.GetPixel(state * 36 + 18, 18), shot.GetPixel(c % 10 * 36 + 18, c / 10 * 36 + 18));
+				Color shown = shot.GetPixel(c % 10 * 36 + 18, c / 10 * 36 + 18);
+				Assert.Equal(((Bitmap)wnd.Tiles.Images[state]).GetPixel(18, 18), shown);
+				Assert.Equal(state == 0, shown.ToArgb() == Color.Black.ToArgb());
 			}
 		}
 	}
